@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LockToScreenSize : MonoBehaviour
+{
+	UIWidget winBox;
+	// Use this for initialization
+	void Start ()
+	{
+		winBox = gameObject.GetComponent<UIWidget> ();
+		float scrRatio = (float)Screen.width / (float)Screen.height;
+		winBox.width = (int)(winBox.height * scrRatio);
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MenuBuyFullVersion : MonoBehaviour
+{
+	public void menuBuyFullVersion ()
+	{
+		Messenger.Broadcast ("MenuBuyFullVersion");
+	}
+}

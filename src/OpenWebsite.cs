@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OpenWebsite : MonoBehaviour
+{
+	void OnClick ()
+	{
+		Application.OpenURL ("http://www.studio.example");
+	}
+}

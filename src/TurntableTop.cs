@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Tells turnTable which ball is on its top so the ball can be pushed along with it.
+/// </summary>
+public class TurntableTop : MonoBehaviour
+{
+	public Turntable turnTable;
+	void OnCollisionEnter(Collision col)
+	{		
+		if (col.gameObject.CompareTag ("Ball"))
+		{
+			turnTable.ballRB = col.rigidbody;
+		}
+		else
+		{
+			turnTable.ballRB = null;
+		}
+		
+	}	
+	void OnCollisionExit(Collision col)
+	{		
+		if (col.gameObject.CompareTag ("Ball"))
+		{
+			turnTable.ballRB = null;
+		}
+		else
+		{
+			turnTable.ballRB = col.rigidbody;
+		}
+	}
+}
