@@ -20,6 +20,12 @@ public class LevelInfo : Singleton<LevelInfo> {
 		}
 	}
 
+	void Update () {
+		// The level timer runs from the player's spawn until the level is won.
+		if(Player.gameObject != null && Player.levelStatus == levelStatus.uncompleted)
+			Player.levelTime += Time.deltaTime;
+	}
+
 	void OnDestroy () {
 		Messenger<GameObject>.RemoveListener("RegisterSpawn", onSpawned);
 	}

@@ -32,6 +32,7 @@ public class RollBall : MonoBehaviour
 	Vector3		angularMomentum		= Vector3.zero;
 	
 	int trailLayer			= 2560;
+	bool control;
 
 	List<Vector3>				offsetList			= new List<Vector3>
 	{
@@ -46,11 +47,18 @@ public class RollBall : MonoBehaviour
 	void Awake()
 	{
 		Messenger<GameObject,bool>.AddListener("PauseBall", onPauseBall);
+		Messenger<bool>.AddListener("PlayerControl", onPlayerControl);
 	}
 	
 	void OnDestroy()
 	{
 		Messenger<GameObject,bool>.RemoveListener("PauseBall", onPauseBall);
+		Messenger<bool>.RemoveListener("PlayerControl", onPlayerControl);
+	}
+
+	void onPlayerControl(bool on)
+	{
+		control = on;
 	}
 	
 	void Start()
@@ -184,6 +192,12 @@ public class RollBall : MonoBehaviour
 		}
 		
 		previousPosition = m_trans.position;
+		
+		if(control)
+		{
+			tilt = new Vector3(Input.acceleration.x, 0, Input.acceleration.y);
+			Move();
+		}
 		
 		if(m_trans.position.y<0)
 		{

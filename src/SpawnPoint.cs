@@ -18,6 +18,7 @@ public class SpawnPoint : MonoBehaviour
 	{
 		Messenger<GameObject>.AddListener ("Respawn", Respawn);
 		Messenger<GameObject>.AddListener ("RegisterSpawn", RegisterSpawn);
+		Messenger<GameObject>.AddListener ("DeathEffect", DeathEffect);
 	}
 
 	void Start()
@@ -34,6 +35,12 @@ public class SpawnPoint : MonoBehaviour
 	{
 		Messenger<GameObject>.RemoveListener ("Respawn", Respawn);
 		Messenger<GameObject>.RemoveListener ("RegisterSpawn", RegisterSpawn);
+		Messenger<GameObject>.RemoveListener ("DeathEffect", DeathEffect);
+	}
+
+	public void DeathEffect(GameObject go)
+	{
+		Messenger<GameObject>.Broadcast ("Respawn", go);
 	}
 
 	public void RegisterSpawn(GameObject go)
