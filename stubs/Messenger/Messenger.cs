@@ -30,7 +30,7 @@ static class MessengerTable {
 		Delegate d;
 		if (!listeners.TryGetValue(eventType, out d)) {
 			if (mode == MessengerMode.REQUIRE_LISTENER)
-				throw new InvalidOperationException("Broadcasting message \"" + eventType + "\" but no listener found.");
+				throw new InvalidOperationException("Broadcasting event \"" + eventType + "\" but no listener found.");
 			return null;
 		}
 		Check(eventType, d, typeof(T), "Broadcasting");

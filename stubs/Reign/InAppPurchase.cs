@@ -76,8 +76,12 @@ namespace Reign
 			if (restoreCallback != null) restoreCallback (id, IsPurchased (id));
 		}
 
-		/// <summary>For tests only: marks the id purchased, as if the store had sold it. Nothing else can.</summary>
-		public void TestOnlyMarkPurchased (string inAppID) { purchased.Add (inAppID); }
+		/// <summary>For tests only: marks the id purchased, as if the store had sold it, or unmarks it. Nothing else can.</summary>
+		public void TestOnlyMarkPurchased (string inAppID, bool paid = true)
+		{
+			if (paid) purchased.Add (inAppID);
+			else purchased.Remove (inAppID);
+		}
 	}
 
 	public static class InAppPurchaseManager
