@@ -121,7 +121,7 @@ public class GatePost : MonoBehaviour {
 			yield return new WaitForFixedUpdate();
 			// The start sound plays only if the gate isn't already down.
 			if (gateMid.position != gateMidDownPos) {
-				MasterAudio.PlaySound3DAtTransformAndForget("Gate Start", transform);
+				MasterAudio.PlaySound3DAtTransform("Gate Start", transform).ActingVariation.SoundFinished += ActingVariation_SoundFinished;
 			}
 			phaseStartTime = Time.time;
 			while (gateMid.position != gateMidDownPos) { 
@@ -139,7 +139,7 @@ public class GatePost : MonoBehaviour {
 			yield return new WaitForSeconds(holdDownFor);
 			
 			if (gateMid.position != gateMidUpPos) {
-				MasterAudio.PlaySound3DAtTransformAndForget("Gate Start", transform);
+				MasterAudio.PlaySound3DAtTransform("Gate Start", transform).ActingVariation.SoundFinished += ActingVariation_SoundFinished;
 			}
 			phaseStartTime = Time.time;
 			while (gateMid.position != gateMidUpPos) { 
