@@ -11,7 +11,7 @@ public class UIProgressBar : MonoBehaviour
 
 	public List<Action> onChange = new List<Action> ();
 
-	float mValue = 1f;
+	[SerializeField] float mValue = 1f;
 
 	public float value {
 		get { return mValue; }
