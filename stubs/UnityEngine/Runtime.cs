@@ -23,7 +23,7 @@ namespace UnityEngine
 		public static void Log (object message) { Write(message?.ToString()); }
 		public static void LogWarning (object message) { Write("Warning: " + message); }
 		public static void LogError (object message) { Write("Error: " + message); }
-		public static void LogException (Exception e) { Write("Exception: " + e.GetType().Name + ": " + e.Message); }
+		public static void LogException (Exception e) { Write("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace?.Split('\n')[0]); }
 
 		static void Write (string line)
 		{
