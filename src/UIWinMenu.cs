@@ -165,9 +165,8 @@ public class UIWinMenu : MonoBehaviour
 			currentLevel.status = levelStatus.bronze;
 		}
 
+		persistantDataManager.gameData.levels.Add (currentLevel);
 		if (InAppPurchaseMarble.fullVersion () || Application.loadedLevel < 7) {
-			persistantDataManager.gameData.levels.Add (currentLevel);
-
 			if (persistantDataManager.gameData.levels.Count (l => l.levelName == Singleton<LevelInfo>.Instance.nextLevel) == 0)
 				persistantDataManager.gameData.levels.Add (new Level (Singleton<LevelInfo>.Instance.nextLevel, Application.loadedLevel + 1));
 		} else 
