@@ -47,7 +47,6 @@ static class Program
 		Host.Click(playButton);
 		Run("the screen fades out and level 2 loads", () => Application.loadedLevel == 2, 200);
 		Say("level loaded: " + Application.loadedLevel + " (" + Application.loadedLevelName + ")");
-
 		Run("the ball spawns", () => Player.gameObject != null, 10);
 		GameObject ball = Player.gameObject;
 		Host.Collide(ball, floor, ContactPhase.Enter, Vector3.zero, Vector3.up);
@@ -73,10 +72,8 @@ static class Program
 	/// <summary>Runs frames until the step is done, delivering the contacts that physics would find.</summary>
 	static void Run (string step, Func<bool> done, int maxFrames)
 	{
-		for (int i = 0; i < maxFrames && !done(); i++) {
+		for (int i = 0; i < maxFrames && !done(); i++, Contacts())
 			Host.Frame();
-			Contacts();
-		}
 		if (!done()) throw new Exception(step);
 		Say(step + " (" + Time.time.ToString("0.00") + " s)");
 	}
@@ -118,13 +115,6 @@ static class Program
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
-	static GameObject Asset<T> (string name) where T : Component
-	{
-		GameObject go = Host.Asset(name);
-		go.AddComponent<T>();
-		return go;
-	}
-
 	/// <summary>The UI of every scene holds the fader.</summary>
 	static GameObject UIPrefab ()
 	{
@@ -138,7 +128,8 @@ static class Program
 	static Scene Scene (GameObject ui, GameObject camera)
 	{
 		Scene scene = Make<Scene>("Scene");
-		scene.AudioPrefab = Asset<MasterAudio>("Audio");
+		scene.AudioPrefab = Host.Asset("Audio");
+		scene.AudioPrefab.AddComponent<MasterAudio>();
 		scene.UIPrefab = ui;
 		scene.CameraPrefab = camera;
 		return scene;
@@ -164,7 +155,6 @@ static class Program
 		marble.unlockStatus = levelStatus.bronze;
 		marble.lockLabel = Make<UILabel>("Lock");
 		Under<Spin>(marble.transform, "Spin");
-
 		levelSelect = Make<LevelSelect>("Level Select");
 		levelSelect.gameObject.AddComponent<UIPanel>().alpha = 0;
 		levelSelect.description = Make<UILabel>("Description");
@@ -188,8 +178,9 @@ static class Program
 		flag.levelName = "Tutorial";
 		flag.levelNumber = 2;
 		flag.gameObject.AddComponent<MeshRenderer>();
-		mapButton = Make<OnButtonPress>("Map Button").gameObject;
-		mapButton.GetComponent<OnButtonPress>().eventString = "TriggerMap";
+		OnButtonPress map = Make<OnButtonPress>("Map Button");
+		map.eventString = "TriggerMap";
+		mapButton = map.gameObject;
 		OnButtonPressInt level = Make<OnButtonPressInt>("Level 2 Button");
 		level.eventString = "LevelSelect";
 		level.id = 2;
@@ -198,7 +189,8 @@ static class Program
 
 	static void Tutorial ()
 	{
-		GameObject camera = Asset<Camera>("Camera");
+		GameObject camera = Host.Asset("Camera");
+		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraFollow>();
 		camera.transform.position = new Vector3(0, 3, -5);
 		Scene(WinUI(), camera);
@@ -210,7 +202,6 @@ static class Program
 		ground.size = new Vector3(4, 1, 20);
 		ground.tag = "Ground";
 		floor = ground.gameObject;
-
 		GameObject ballPrefab = Host.Asset("Ball");
 		ballPrefab.tag = "Ball";
 		ballPrefab.AddComponent<Rigidbody>().useGravity = false;
@@ -218,7 +209,6 @@ static class Program
 		ballPrefab.AddComponent<RollBall>();
 		SpawnPoint spawn = Make<SpawnPoint>("Spawn Point");
 		spawn.ballPrefab = ballPrefab;
-
 		ButtonPad pad = Make<ButtonPad>("Pad", new Vector3(0, 0, 3));
 		pad.button = Under<Transform>(pad.transform, "Button");
 		pad.id = 1;
@@ -233,7 +223,6 @@ static class Program
 		Under<MeshRenderer>(gem.transform, "Gem");
 		LevelEnd goal = Make<LevelEnd>("Goal", new Vector3(0, 0, 10));
 		goal.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-		triggers.Clear();
 		triggers.AddRange(new[] { pad.gameObject, gem.gameObject, goal.gameObject });
 	}
 
