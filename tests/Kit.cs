@@ -19,6 +19,7 @@ public abstract class Kit : IDisposable
 		persistantDataManager.gameData = null;
 		Player.clear();
 		Player.gameObject = null;
+		MasterAudio.MasterVolumeLevel = MasterAudio.PlaylistMasterVolume = 1f;
 	}
 
 	public void Dispose ()
