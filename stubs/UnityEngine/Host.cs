@@ -233,10 +233,16 @@ namespace UnityEngine
 			return methods[key] = found;
 		}
 
-		/// <summary>Calls a message on a live, enabled script.</summary>
+		/// <summary>Calls a message on a live, enabled script; started first for an update.</summary>
 		static void Call (MonoBehaviour b, string message, object value = null)
 		{
-			if (b.Live && b.enabled && (b.awoken || message == "Awake")) Send(b, message, value);
+			if (!b.Live || !b.enabled || !(b.awoken || message == "Awake")) return;
+			// A script made during this frame starts before its first update.
+			if (!b.started && message.EndsWith("Update")) {
+				b.started = true;
+				Send(b, "Start", null);
+			}
+			Send(b, message, value);
 		}
 
 		internal static bool Send (MonoBehaviour b, string message, object value)

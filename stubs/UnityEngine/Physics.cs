@@ -9,8 +9,10 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity;
-		public Vector3 angularVelocity;
+		Vector3 v, w;
+		// Setting a velocity wakes the body, as in Unity.
+		public Vector3 velocity { get { return v; } set { v = value; sleeping = false; } }
+		public Vector3 angularVelocity { get { return w; } set { w = value; sleeping = false; } }
 		public float mass = 1f;
 		public float drag;
 		public float angularDrag = 0.05f;
