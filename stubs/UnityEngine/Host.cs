@@ -103,15 +103,15 @@ namespace UnityEngine
 					b.started = true;
 					Call(b, "Start");
 				}
-			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "FixedUpdate");
+			foreach (MonoBehaviour b in Behaviours()) Call(b, "FixedUpdate");
 			foreach (Component c in SceneComponents().ToArray())
 				if (c.Live) c.PhysicsStep(Time.fixedDeltaTime);
 			Resume(waitingFixed);
-			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "Update");
+			foreach (MonoBehaviour b in Behaviours()) Call(b, "Update");
 			Resume(waitingFrame);
 			foreach (Component c in SceneComponents().ToArray())
 				if (c.Live) c.FrameStep(Time.deltaTime);
-			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "LateUpdate");
+			foreach (MonoBehaviour b in Behaviours()) Call(b, "LateUpdate");
 			foreach (var pair in toDestroy.ToArray())
 				if (pair.Value <= Time.time + 1e-5f) {
 					toDestroy.Remove(pair);
