@@ -22,7 +22,7 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
+		AudioClip clipValue;
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
@@ -32,6 +32,8 @@ namespace UnityEngine
 		[NonSerialized] bool playing;
 		[NonSerialized] float timeValue;
 
+		/// <summary>A new clip stops the source, as in Unity.</summary>
+		public AudioClip clip { get { return clipValue; } set { if (value != clipValue) Stop(); clipValue = value; } }
 		public bool isPlaying { get { return playing; } }
 		public float time { get { return timeValue; } set { timeValue = value; } }
 
