@@ -144,7 +144,7 @@ namespace UnityEngine
 				if (mode == WrapMode.Loop && s.length > 0f) s.time = Mathf.Repeat(s.time, s.length);
 				else if (mode == WrapMode.ClampForever) s.time = Mathf.Clamp(s.time, 0f, s.length);
 				else if (s.time > s.length || s.time < 0f) {
-					s.time = Mathf.Clamp(s.time, 0f, s.length);
+					s.time = 0f;
 					s.enabled = false;
 				}
 			}
