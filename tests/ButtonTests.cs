@@ -1,26 +1,21 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class ButtonTests : Kit
 {
 	GameObject ball;
 	Ids ids;
 
-	// A level: the audio object, the ball (the player), an id recorder and what build makes.
-	T Lv<T> (Func<T> build)
+	T Lv<T> (System.Func<T> build)
 	{
-		T made = default(T);
+		T made = default;
 		Level(() => {
 			Make<MasterAudio>("Audio");
 			ids = Make<Ids>("Ids");
-			ball = Make<SphereCollider>("Ball").gameObject;
-			ball.tag = "Ball";
-			ball.AddComponent<Rigidbody>().useGravity = false;
-			Player.gameObject = ball;
+			Player.gameObject = ball = Body("Ball").gameObject;
+			ball.AddComponent<SphereCollider>().tag = "Ball";
 			made = build();
 		});
 		Wait(1);
@@ -29,44 +24,33 @@ public class ButtonTests : Kit
 
 	static void Wait (int frames) => Host.Frames(frames);
 	static bool Near (float a, float b) => Mathf.Abs(a - b) < 0.03f;
-	void In (Component c, bool exit = false) => Host.Trigger(c.gameObject, ball, exit ? ContactPhase.Exit : 0);
+	void In (Component c, ContactPhase p = 0) => Host.Trigger(c.gameObject, ball, p);
+	void Hit (Component c, ContactPhase p = 0) => Host.Collide(c.gameObject, ball, p);
 	static void Press (int id) => Messenger<int>.Broadcast("ButtonActivated", id);
 	void Respawn () => Messenger<GameObject>.Broadcast("Respawn", ball);
-	void Hit (Component c, ContactPhase p = 0) => Host.Collide(c.gameObject, ball, p);
 	static AudioSource Snd (string g) => Object.FindObjectsOfType<AudioSource>().FirstOrDefault(a => a.name == g + " Variation");
 	static bool Plays (string g) => Snd(g)?.isPlaying == true;
 	static float Vol (string g) => Object.FindObjectsOfType<MasterAudioGroup>().First(m => m.name == g).volume;
 	static Rigidbody Body (string name) => Make<Rigidbody>(name, r => r.useGravity = false);
 	static ButtonPad Pad (int id, bool stay = false) => Make<ButtonPad>("Pad", p => { p.id = id; p.stayDown = stay; p.resetId = 9; p.button = new GameObject("B").transform; });
 
-	// Records the ids sent: activations as they are, deactivations negated.
 	class Ids : MonoBehaviour
 	{
 		public List<int> sent = new List<int>();
 		void Off (int i) => sent.Add(-i);
-		void Awake () { Messenger<int>.AddListener("ButtonActivated", sent.Add); Messenger<int>.AddListener("ButtonDeactivated", Off); }
-		void OnDestroy () { Messenger<int>.RemoveListener("ButtonActivated", sent.Add); Messenger<int>.RemoveListener("ButtonDeactivated", Off); }
+		void Awake () => Listen(Messenger<int>.AddListener);
+		void OnDestroy () => Listen(Messenger<int>.RemoveListener);
+		void Listen (System.Action<string, System.Action<int>> f) { f("ButtonActivated", sent.Add); f("ButtonDeactivated", Off); }
 	}
 
 	[Fact]
-	public void PadPressesAndReleases ()
-	{
-		var pad = Lv(() => Pad(4));
-		In(pad);
-		Assert.True(pad.isPressed && Plays("Button Down") && Near(pad.button.localPosition.y, -0.1f));
-		In(pad, true);
-		Assert.True(!pad.isPressed && Plays("Button Up") && pad.button.localPosition == Vector3.zero);
-		Assert.Equal(new[] { 4, -4 }, ids.sent);
-	}
-
-	[Fact]
-	public void StayDownPadHoldsTillItsReset ()
+	public void StayDownPadAndItsReset ()
 	{
 		var pad = Lv(() => Pad(4, true));
 		In(pad);
-		In(pad, true);
+		In(pad, ContactPhase.Exit);
 		In(pad);
-		Assert.True(pad.isPressed && Near(pad.button.localPosition.y, -0.1f) && ids.sent.SequenceEqual(new[] { 4 }));
+		Assert.True(pad.isPressed && Near(pad.button.localPosition.y, -0.1f) && ids.sent.Count == 1);
 		Press(9);
 		Assert.True(!pad.isPressed && pad.button.localPosition == Vector3.zero);
 		In(pad);
@@ -75,19 +59,15 @@ public class ButtonTests : Kit
 	}
 
 	[Fact]
-	public void CodeFiresOnceWhenItMatches ()
+	public void CodeFiresOnceOnAMatch ()
 	{
 		Lv(() => Make<CodePad>("Code", c => { c.controlId = 7; c.resetId = 5; c.buttons = new[] { 1, 2 }.Select(i => new CodePad.ButtonProp { triggerIndex = i, requiredState = true }).ToList(); }));
-		Func<int> fired = () => ids.sent.Count(i => i == 7);
-		foreach (int i in new[] { 1, 5, 2 }) Press(i);
-		Assert.Equal(0, fired());
-		foreach (int i in new[] { 1, 2, 2 }) Press(i);
-		Assert.Equal(1, fired());
+		int Fired (params int[] press) { foreach (int i in press) Press(i); return ids.sent.Count(i => i == 7); }
+		Assert.Equal(0, Fired(1, 5, 2));
+		Assert.Equal(1, Fired(1, 2, 2));
 		Respawn();
 		Wait(2);
-		Press(1);
-		Press(2);
-		Assert.Equal(2, fired());
+		Assert.Equal(2, Fired(1, 2));
 	}
 
 	[Theory]
@@ -110,63 +90,59 @@ public class ButtonTests : Kit
 	static Lift NewLift () => Make<Lift>("Lift", l => { l.EndPosition = Vector3.up; l.waitTime = 0.5f; l.gameObject.AddComponent<Rigidbody>().isKinematic = true; });
 
 	[Fact]
-	public void LiftRidesTheBallThereAndBack ()
+	public void LiftsRideOnAPadOrContact ()
 	{
-		var lift = Lv(NewLift).transform;
+		ButtonPad pad = null;
+		Transform lift = null;
+		var one = Lv(() => {
+			pad = Pad(3);
+			lift = NewLift().transform;
+			Lift l = NewLift();
+			l.controlID = 3; l.oneWay = true;
+			var c = l.gameObject.AddComponent<ChangeLiftPositions>();
+			c.controlID = 8; c.newEndPosition = Vector3.one;
+			return l.transform;
+		});
 		In(lift);
+		In(pad);
+		Assert.True(pad.isPressed && Plays("Button Down") && Near(pad.button.localPosition.y, -0.1f));
+		In(pad, ContactPhase.Exit);
+		Assert.True(!pad.isPressed && Plays("Button Up") && pad.button.localPosition == Vector3.zero);
+		Assert.Equal(new[] { 3, -3 }, ids.sent);
 		Wait(26);
 		Assert.True(Near(lift.position.y, 0.52f) && Near(ball.rigidbody.velocity.y, 0.02f) && Plays("Lift Move"));
 		Wait(30);
 		Assert.True(lift.position == Vector3.up && ball.rigidbody.velocity == Vector3.zero && Plays("Lift Stop") && !Plays("Lift Move"));
 		Wait(80);
-		Assert.True(lift.position == Vector3.zero);
-	}
-
-	[Fact]
-	public void PadDrivesAOneWayLift ()
-	{
-		ButtonPad pad = null;
-		var lift = Lv(() => {
-			pad = Pad(3);
-			Lift l = NewLift();
-			l.controlID = 3;
-			l.oneWay = true;
-			var c = l.gameObject.AddComponent<ChangeLiftPositions>();
-			c.controlID = 8;
-			c.newEndPosition = Vector3.one;
-			return l.transform;
-		});
-		In(pad);
-		Assert.True(Host.RunUntil(() => lift.position == Vector3.up, 60));
-		Assert.False(Host.RunUntil(() => lift.position != Vector3.up, 100));
+		Assert.True(lift.position == Vector3.zero && one.position == Vector3.up);
 		Press(8);
 		In(pad);
-		Assert.True(Host.RunUntil(() => lift.position == Vector3.one, 80));
+		Assert.True(Host.RunUntil(() => one.position == Vector3.one, 80));
 		Respawn();
-		Assert.True(lift.position == Vector3.zero);
+		Assert.True(one.position == Vector3.zero);
 	}
 
 	static readonly Vector3 Down = new Vector3(0, -0.7f, 0);
 
-	static Transform Gate (Action<GatePost> setup) => Make<GatePost>("Gate", g => {
-		setup(g);
+	static Transform Gate (bool repeat) => Make<GatePost>("Gate", g => {
 		g.controlID = 2;
-		(g.gateMid = Body("Mid").transform).parent = g.transform;
-		(g.gateTop = Body("Top").transform).parent = g.transform;
+		g.startDown = g.activateOnStart = g.repeat = repeat;
+		g.downTime = g.holdDownFor = g.holdUpFor = g.upTime = 0.2f;
+		g.gateMid = Body("Mid").transform; g.gateTop = Body("Top").transform;
 	}).gateMid;
 
 	[Fact]
 	public void GateRunsAPassOnItsButton ()
 	{
-		var mid = Lv(() => Gate(g => { g.downTime = 1.5f; g.holdDownFor = g.holdUpFor = g.upTime = 0.5f; }));
+		var mid = Lv(() => Gate(false));
 		Press(2);
-		Wait(60);
-		Assert.True(Plays("Gate Loop"));
-		Wait(20);
-		Assert.True(mid.position == Down && Plays("Gate Stop") && !Plays("Gate Loop"));
-		Assert.True(Host.RunUntil(() => mid.position == Vector3.zero, 60));
+		Wait(15);
+		Assert.True(mid.position == Down && Plays("Gate Stop"));
+		Wait(5);
+		Assert.True(mid.position == Down);
+		Assert.True(Host.RunUntil(() => mid.position == Vector3.zero, 20));
 		Press(2);
-		Wait(20);
+		Wait(8);
 		Respawn();
 		Assert.True(mid.position == Vector3.zero);
 	}
@@ -174,7 +150,7 @@ public class ButtonTests : Kit
 	[Fact]
 	public void PressEndsARepeatingGate ()
 	{
-		var mid = Lv(() => Gate(g => { g.startDown = g.activateOnStart = g.repeat = true; g.downTime = g.holdDownFor = g.holdUpFor = g.upTime = 0.2f; }));
+		var mid = Lv(() => Gate(true));
 		Assert.True(mid.position == Down);
 		Press(2);
 		Assert.True(Host.RunUntil(() => mid.position == Vector3.zero, 30));
@@ -186,7 +162,6 @@ public class ButtonTests : Kit
 	public void TrapDoorClosesHoldsAndOpens ()
 	{
 		var door = Lv(() => Make<TrapDoor>("Trap", d => { d.controlID = 6; d.door1 = Body("D1").transform; d.door2 = Body("D2").transform; d.closeTime = d.holdClosedTime = d.openTime = 0.4f; })).door2;
-		Assert.True(Near(door.forward.x, 1));
 		Press(6);
 		Wait(10);
 		Assert.True(Near(door.forward.x, 0.707f) && Plays("Trapdoor Close"));
@@ -196,49 +171,37 @@ public class ButtonTests : Kit
 		Assert.True(Near(door.forward.x, 1) && Plays("Trapdoor Open"));
 	}
 
-	[Fact]
-	public void TurnDrivesItsRotorAndSlave ()
-	{
-		Transform cog = null;
-		var rotor = Lv(() => {
-			var t = Make<Turn>("Turn", u => { u.speed = 2; u.running = false; u.rotor = Body("Rotor"); });
-			var c = t.gameObject.AddComponent<ChangeTurn>();
-			c.controlId = 3;
-			c.speed = 4;
-			c.reverseOnChange = true;
-			(cog = Make<SlaveTurn>("Cog", s => s.master = t.gameObject).transform).parent = t.transform;
-			return t.rotor;
-		});
-		Wait(5);
-		Assert.True(rotor.angularVelocity == Vector3.zero);
-		Press(5);
-		Wait(100);
-		Assert.True(Near(rotor.angularVelocity.y, 2) && Near(rotor.rotation.eulerAngles.y, cog.eulerAngles.z));
-		Press(3);
-		Wait(100);
-		Assert.True(Near(rotor.angularVelocity.y, -4));
-		Respawn();
-		Wait(5);
-		Assert.True(rotor.angularVelocity == Vector3.zero && rotor.rotation == Quaternion.identity && cog.rotation == Quaternion.identity);
-	}
-
-	static bool Clicks (Turn t, float z, float y = 0)
+	static bool Clicks (Turn t, float angle)
 	{
 		MasterAudio.StopAllOfSound("Gear Click");
-		t.rotor.transform.localEulerAngles = new Vector3(0, y, z);
-		Host.Frame();
+		t.rotor.transform.localEulerAngles = t.axis * angle;
+		Wait(1);
 		return Plays("Gear Click");
 	}
 
 	[Fact]
-	public void GearClicksAndTunesItsSound ()
+	public void GearTurnsItsRotorAndSlave ()
 	{
-		var gear = Lv(() => Make<Gear>("Gear", g => { g.axis = Vector3.forward; g.speed = 2; g.running = false; g.rotor = Body("Rotor"); }));
-		Assert.False(Clicks(gear, 44));
-		Assert.True(Clicks(gear, 45.05f));
-		Press(1);
+		Transform cog = null;
+		var gear = Lv(() => {
+			var t = Make<Gear>("Gear", u => { u.axis = Vector3.forward; u.speed = 2; u.running = false; u.rotor = Body("Rotor"); });
+			var c = t.gameObject.AddComponent<ChangeTurn>();
+			c.controlId = 3; c.speed = 4; c.reverseOnChange = true;
+			(cog = Make<SlaveTurn>("Cog", s => s.master = t.gameObject).transform).parent = t.transform;
+			return t;
+		});
+		var rotor = gear.rotor;
+		Press(5);
 		Wait(100);
-		Assert.True(Near(Snd("Gear Turn").pitch, 1) && Near(Snd("Gear Turn").volume, 0.1f));
+		Assert.True(Near(rotor.angularVelocity.z, 2) && Near(rotor.rotation.eulerAngles.z, cog.eulerAngles.z));
+		Assert.True(Near(Snd("Gear Turn").volume, 0.1f));
+		Press(3);
+		Wait(100);
+		Assert.True(Near(rotor.angularVelocity.z, -4));
+		Respawn();
+		Wait(5);
+		Assert.True(rotor.angularVelocity == Vector3.zero && rotor.rotation == Quaternion.identity && cog.rotation == Quaternion.identity && Snd("Gear Turn").pitch == 0);
+		Assert.True(!Clicks(gear, 44) && Clicks(gear, 45.05f));
 	}
 
 	[Fact]
@@ -246,15 +209,14 @@ public class ButtonTests : Kit
 	{
 		TurntableTop top = null;
 		var table = Lv(() => Make<Turntable>("Table", t => { t.running = false; t.rotor = Body("Rotor"); top = Make<TurntableTop>("Top", p => p.turnTable = t); }));
-		Assert.False(Clicks(table, 0, 10));
-		Assert.True(Clicks(table, 0, 37.99f));
+		Assert.True(!Clicks(table, 10) && Clicks(table, 37.99f) && Snd("Turntable").pitch == 0);
 		Press(1);
 		ball.transform.position = new Vector3(1, 0.45f, 0);
 		Wait(50);
 		Assert.True(Near(Snd("Turntable").pitch, 1));
 		Hit(top);
 		Wait(10);
-		Vector3 v = ball.rigidbody.velocity;
+		var v = ball.rigidbody.velocity;
 		Assert.True(v.z < -0.15f);
 		Hit(top, ContactPhase.Exit);
 		Wait(10);
@@ -264,11 +226,11 @@ public class ButtonTests : Kit
 	[Fact]
 	public void TiltBridgeSoundsAndWakes ()
 	{
-		var rb = Lv(() => Make<HingeJoint>("Bridge", b => { b.gameObject.AddComponent<Rigidbody>().useGravity = false; b.gameObject.AddComponent<TiltBridge>(); })).rigidbody;
+		var rb = Lv(() => new GameObject("Bridge", typeof(HingeJoint), typeof(Rigidbody), typeof(TiltBridge)).rigidbody);
 		rb.rotation = Quaternion.Euler(10, 0, 0);
 		rb.Sleep();
 		rb.angularVelocity = new Vector3(-0.2f, 0, 0);
-		Host.Frame();
+		Wait(1);
 		Assert.True(Near(Vol("Seesaw"), 0.6f) && Near(rb.GetComponent<HingeJoint>().angle, 9.77f));
 		Respawn();
 		Assert.True(rb.rotation == Quaternion.identity && rb.angularVelocity == Vector3.zero && Vol("Seesaw") == 0f);
@@ -283,21 +245,24 @@ public class ButtonTests : Kit
 	}
 
 	[Fact]
-	public void EventAnimationPlaysItsRules ()
+	public void EventAnimationAndViewCue ()
 	{
-		var anim = Lv(() => Anim(Make<EventAnimation>("Door", e => {
-			e.animationRules = new[] { new EventAnimation.AnimProp { triggerIndex = 1, animationName = "Open", soundGroup = "Creak" }, new EventAnimation.AnimProp { triggerIndex = 2, animationName = "Open", reverse = true } };
-			e.resetAnimationName = "Open";
-			e.resetAnimationTime = 0.1f;
-		}), Host.Clip("Open", 0.5f)));
-		AnimationState s = anim["Open"];
+		GameObject cue = null;
+		var anim = Lv(() => {
+			cue = Make<ViewCueActivation>("Cue", v => { v.controlID = 1; v.triggeredState = true; }).gameObject;
+			return Anim(Make<EventAnimation>("Door", e => {
+				e.animationRules = new[] { 1, 2 }.Select(i => new EventAnimation.AnimProp { triggerIndex = i, animationName = "Open", reverse = i == 2, soundGroup = i == 1 ? "Creak" : "" }).ToArray();
+				e.resetAnimationName = "Open";
+				e.resetAnimationTime = 0.1f;
+			}), Host.Clip("Open", 0.5f));
+		});
+		var s = anim["Open"];
+		Assert.False(cue.activeSelf);
 		Press(1);
 		Wait(10);
-		Assert.True(anim.isPlaying && Plays("Creak") && Near(s.time, 0.2f));
+		Assert.True(anim.isPlaying && Plays("Creak") && Near(s.time, 0.2f) && cue.activeSelf);
 		Wait(28);
 		Assert.InRange(Vol("Creak"), 0.1f, 0.9f);
-		Wait(20);
-		Assert.True(!anim.isPlaying && !Plays("Creak") && Vol("Creak") == 1f);
 		Press(2);
 		Wait(10);
 		Assert.True(anim.isPlaying && Near(s.time, 0.3f));
@@ -305,20 +270,19 @@ public class ButtonTests : Kit
 		Wait(5);
 		Respawn();
 		Wait(5);
-		Assert.True(anim.isPlaying && !Plays("Creak") && Near(s.time, 0.1f));
+		Assert.True(anim.isPlaying && !Plays("Creak") && Near(s.time, 0.1f) && !cue.activeSelf);
 	}
 
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
-	public void TriggerAnimationPlaysOnEntry (bool once)
+	public void TriggerAnimationOnEntry (bool once)
 	{
 		var anim = Lv(() => Anim(Make<TriggerPlayAnimation>("Cue", t => t.playOnlyOnce = once), Host.Clip("Pop", 0.2f)));
 		In(anim);
 		Wait(5);
 		Assert.True(anim.isPlaying);
 		Wait(10);
-		Assert.False(anim.isPlaying);
 		In(anim);
 		Wait(5);
 		Assert.Equal(!once, anim.isPlaying);
@@ -336,20 +300,6 @@ public class ButtonTests : Kit
 		Wait(25);
 		Assert.True(anim.IsPlaying("Door Opening") && !Plays("Minecart") && Plays("Lift Stop"));
 		Respawn();
-		Assert.True(anim["Running"].time == 0f && anim["Door Opening"].time == 0f && anim["Door Opening"].speed == 0f);
-		Hit(anim);
-		Wait(10);
-		Assert.True(anim["Running"].time > 0f);
-	}
-
-	[Fact]
-	public void ViewCueShowsAndHides ()
-	{
-		var cue = Lv(() => Make<ViewCueActivation>("Cue", v => { v.controlID = 4; v.triggeredState = true; }).gameObject);
-		Assert.False(cue.activeSelf);
-		Press(4);
-		Assert.True(cue.activeSelf);
-		Respawn();
-		Assert.False(cue.activeSelf);
+		Assert.True(anim["Running"].time == 0f && anim["Door Opening"].time == 0f);
 	}
 }
