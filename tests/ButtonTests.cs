@@ -228,8 +228,8 @@ public class ButtonTests : Kit
 	{
 		var rb = Lv(() => new GameObject("Bridge", typeof(HingeJoint), typeof(Rigidbody), typeof(TiltBridge)).rigidbody);
 		rb.rotation = Quaternion.Euler(10, 0, 0);
-		rb.Sleep();
 		rb.angularVelocity = new Vector3(-0.2f, 0, 0);
+		rb.Sleep();
 		Wait(1);
 		Assert.True(Near(Vol("Seesaw"), 0.6f) && Near(rb.GetComponent<HingeJoint>().angle, 9.77f));
 		Respawn();
