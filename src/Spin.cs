@@ -5,10 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Spin : MonoBehaviour {
 
-	public Vector3 axis = Vector3.up;
-	public float speed = 30f;
-
 	void Update () {
-		transform.Rotate(axis, speed * Time.deltaTime);
+		transform.Rotate(Vector3.up, 30f * Time.deltaTime);
 	}
 }
