@@ -98,19 +98,17 @@ namespace UnityEngine
 		public static void Frame ()
 		{
 			Time.frameCount++;
-			foreach (MonoBehaviour b in Behaviours())
-				if (!b.started && b.awoken && b.Live && b.enabled) {
-					b.started = true;
-					Call(b, "Start");
-				}
+			StartNew();
 			foreach (MonoBehaviour b in Behaviours()) Call(b, "FixedUpdate");
 			foreach (Component c in SceneComponents().ToArray())
 				if (c.Live) c.PhysicsStep(Time.fixedDeltaTime);
 			Resume(waitingFixed);
+			StartNew();
 			foreach (MonoBehaviour b in Behaviours()) Call(b, "Update");
 			Resume(waitingFrame);
 			foreach (Component c in SceneComponents().ToArray())
 				if (c.Live) c.FrameStep(Time.deltaTime);
+			StartNew();
 			foreach (MonoBehaviour b in Behaviours()) Call(b, "LateUpdate");
 			foreach (var pair in toDestroy.ToArray())
 				if (pair.Value <= Time.time + 1e-5f) {
@@ -119,6 +117,16 @@ namespace UnityEngine
 				}
 			Input.EndFrame();
 			LoadPending();
+		}
+
+		/// <summary>Starts the scripts that have not started yet, so that each starts before its first update.</summary>
+		static void StartNew ()
+		{
+			foreach (MonoBehaviour b in Behaviours())
+				if (!b.started && b.awoken && b.Live && b.enabled) {
+					b.started = true;
+					Call(b, "Start");
+				}
 		}
 
 		/// <summary>Sends OnClick to the clicked object's scripts, as NGUI does.</summary>
@@ -233,16 +241,10 @@ namespace UnityEngine
 			return methods[key] = found;
 		}
 
-		/// <summary>Calls a message on a live, enabled script; started first for an update.</summary>
+		/// <summary>Calls a message on a live, enabled script.</summary>
 		static void Call (MonoBehaviour b, string message, object value = null)
 		{
-			if (!b.Live || !b.enabled || !(b.awoken || message == "Awake")) return;
-			// A script made during this frame starts before its first update.
-			if (!b.started && message.EndsWith("Update")) {
-				b.started = true;
-				Send(b, "Start", null);
-			}
-			Send(b, message, value);
+			if (b.Live && b.enabled && (b.awoken || message == "Awake")) Send(b, message, value);
 		}
 
 		internal static bool Send (MonoBehaviour b, string message, object value)
