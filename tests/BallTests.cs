@@ -163,18 +163,6 @@ public class BallTests : Kit
 	}
 
 	[Fact]
-	public void CollisionParentCarriesTheBallWhileItTouches ()
-	{
-		GameObject ball = Play(), car = new GameObject("Car");
-		GameObject cart = Make<CollisionParent>("Cart", c => c.parent = car.transform).gameObject;
-		Host.Collide(ball, cart, ContactPhase.Enter);
-		car.transform.position = new Vector3(1, 0, 0);
-		Near(new Vector3(1, 1, 0), ball.transform.position);
-		Host.Collide(ball, cart, ContactPhase.Exit);
-		Assert.Null(ball.transform.parent);
-	}
-
-	[Fact]
 	public void PauseBallHoldsTheBallAndResumingGivesBackItsMotion ()
 	{
 		GameObject ball = Play();

@@ -49,6 +49,7 @@ public class MenuTests : Kit
 		var m = Menu();
 		var anim = m.GetComponent<Animator>();
 		var cam = m.camera;
+		Assert.False(anim.GetBool("Tributes"));
 		foreach (string t in new[] { "OptionsMenu", "HighScore", "MainMenu" }) {
 			Press("Trigger" + t);
 			Assert.True(anim.GetBool("To" + t.Replace("Menu", "")));
@@ -69,6 +70,14 @@ public class MenuTests : Kit
 		Host.Frame();
 		Assert.False(m.mapMode);
 		Assert.True(Host.RunUntil(() => !m.map2DMenu.gameObject.activeSelf && cam.fieldOfView == 23));
+	}
+
+	[Fact]
+	public void TributesShowOnceLevel21IsWon ()
+	{
+		Data.levels.Add(new Level("Into The Ziggurat", 21) { status = levelStatus.bronze });
+		var m = Menu();
+		Assert.True(m.GetComponent<Animator>().GetBool("Tributes") && m.tributeLevelsMenu.alpha == 1);
 	}
 
 	[Fact]
