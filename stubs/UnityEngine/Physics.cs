@@ -32,7 +32,6 @@ namespace UnityEngine
 		{
 			if (isKinematic) return;
 			velocity += Change(force, mode);
-			sleeping = false;
 		}
 
 		public void AddTorque (Vector3 torque) { AddTorque(torque, ForceMode.Force); }
@@ -41,7 +40,6 @@ namespace UnityEngine
 		{
 			if (isKinematic) return;
 			angularVelocity = Vector3.ClampMagnitude(angularVelocity + Change(torque, mode), maxAngularVelocity);
-			sleeping = false;
 		}
 
 		public void AddRelativeTorque (Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.rotation * torque, mode); }
