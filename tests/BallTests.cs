@@ -25,7 +25,8 @@ public class BallTests : Kit
 	[Fact]
 	public void TheSpawnPointSpawnsTheBallAndTheCameraFollowsIt ()
 	{
-		GameObject ball = Play();
+		GameObject ball = Play(s => s.ballPrefab.AddComponent<RigidbodySound>());
+		Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
 		Assert.NotNull(ball.GetComponent<RollBall>());
 		Near(spawn, ball.transform.position);
 		ball.transform.position = new Vector3(3, 1, 2);

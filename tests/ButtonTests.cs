@@ -93,10 +93,11 @@ public class ButtonTests : Kit
 	public void LiftsRideOnAPadOrContact ()
 	{
 		ButtonPad pad = null;
-		Transform lift = null;
+		Transform lift = null, pulley = null;
 		var one = Lv(() => {
 			pad = Pad(3);
 			lift = NewLift().transform;
+			(pulley = Make<SlaveTurn>("Pulley", s => s.master = lift.gameObject).transform).parent = lift;
 			Lift l = NewLift();
 			l.controlID = 3; l.oneWay = true;
 			var c = l.gameObject.AddComponent<ChangeLiftPositions>();
@@ -111,8 +112,10 @@ public class ButtonTests : Kit
 		Assert.Equal(new[] { 3, -3 }, ids.sent);
 		Wait(26);
 		Assert.True(Near(lift.position.y, 0.52f) && Near(ball.rigidbody.velocity.y, 0.02f) && Plays("Lift Move"));
+		Assert.True(Near(pulley.eulerAngles.z * Mathf.Deg2Rad, 0.52f)); // the pulley turns as far as the lift rides
 		Wait(30);
 		Assert.True(lift.position == Vector3.up && ball.rigidbody.velocity == Vector3.zero && Plays("Lift Stop") && !Plays("Lift Move"));
+		Assert.True(Near(pulley.eulerAngles.z * Mathf.Deg2Rad, 1)); // and stops with it
 		Wait(80);
 		Assert.True(lift.position == Vector3.zero && one.position == Vector3.up);
 		Press(8);

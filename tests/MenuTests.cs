@@ -107,6 +107,12 @@ public class MenuTests : Kit
 		Press("TriggerCloseMarbleSelect");
 		Assert.True(m.mapMode && m.outlineAnimation["Outline"].speed == -1);
 		Assert.Equal("Skull", Saved().selectedMarble);
+		// A saved marble that is not there: the select centres on the marble nearest its middle.
+		Data.selectedMarble = "Old Marble";
+		Menu(x => { Marble(x.marbleSelect.transform, "Far", "", false).transform.position = Vector3.right; Marble(x.marbleSelect.transform, "Near", "", false); });
+		Press("TriggerMarbleSelect");
+		Press("TriggerCloseMarbleSelect");
+		Assert.Equal("Near", Saved().selectedMarble);
 	}
 
 	[Fact]
@@ -156,6 +162,8 @@ public class MenuTests : Kit
 		}));
 		Host.Frame();
 		Assert.Equal(0.3f, o.music.value);
+		Press("TriggerMainMenu"); // left untouched, the saved graphics 1 applies
+		Assert.Equal("Rad", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 		o.music.value = 0.2f;
 		o.soundFX.value = 0.4f;
 		Assert.True(MasterAudio.PlaylistMasterVolume == 0.2f && MasterAudio.MasterVolumeLevel == 0.4f);

@@ -119,14 +119,18 @@ namespace UnityEngine
 			LoadPending();
 		}
 
-		/// <summary>Starts the scripts that have not started yet, so that each starts before its first update.</summary>
+		/// <summary>Starts the scripts that have not started yet, so that each starts before its first update;
+		/// a script made inside a Start is started in the same pass.</summary>
 		static void StartNew ()
 		{
-			foreach (MonoBehaviour b in Behaviours())
-				if (!b.started && b.awoken && b.Live && b.enabled) {
-					b.started = true;
-					Call(b, "Start");
-				}
+			for (bool more = true; more;) {
+				more = false;
+				foreach (MonoBehaviour b in Behaviours())
+					if (!b.started && b.awoken && b.Live && b.enabled) {
+						b.started = more = true;
+						Call(b, "Start");
+					}
+			}
 		}
 
 		/// <summary>Sends OnClick to the clicked object's scripts, as NGUI does.</summary>

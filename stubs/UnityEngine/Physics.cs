@@ -54,7 +54,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void MovePosition (Vector3 target) { transform.position = target; }
+		// A kinematic body moved to a target reports the move as its velocity until the end of the physics step.
+		public void MovePosition (Vector3 target)
+		{
+			if (isKinematic) v = (target - transform.position) / Time.fixedDeltaTime;
+			transform.position = target;
+		}
 		public void MoveRotation (Quaternion target) { transform.rotation = target; }
 
 		public Vector3 GetPointVelocity (Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
@@ -65,6 +70,7 @@ namespace UnityEngine
 
 		internal override void PhysicsStep (float dt)
 		{
+			if (isKinematic) v = Vector3.zero;
 			if (isKinematic || sleeping) return;
 			if (useGravity) velocity += Physics.gravity * dt;
 			velocity *= Mathf.Clamp01(1f - drag * dt);
