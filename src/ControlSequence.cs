@@ -78,13 +78,13 @@ public class ControlSequence : MonoBehaviour {
 		int tempInt = id / steps;
 		bool tempBool = tempInt % 2 == 0;
 		int tempInt2 = id % steps;
-		// Example: id 8 with steps 6 is on an odd half, so this returns 6 - 2 = 4.
-		return tempBool ? tempInt2 : steps - tempInt2;
+		// Example: id 8 with steps 6 is on an odd half, so this returns 6 - 1 - 2 = 3.
+		return tempBool ? tempInt2 : steps - 1 - tempInt2;
 	}
 	
 	private int clamp () {
 		id++;
-		if (id > steps) {
+		if (id >= steps) {
 			StopAllCoroutines();
 		}
 		return id;

@@ -32,15 +32,15 @@ public class SlowBall : MonoBehaviour
 	{
 		if(col.CompareTag("Ball")) // if the ball is faster than the desired speed on any axis
 		{
-			// Components are compared signed, so braking starts as soon as any single one exceeds
-			// desiredSpeed.
-			if (col.rigidbody.velocity.x > desiredSpeed || col.rigidbody.velocity.y > desiredSpeed || col.rigidbody.velocity.z > desiredSpeed)
+			// Each component's size is compared, so braking starts as soon as any single one exceeds
+			// desiredSpeed, whichever way the ball goes.
+			if (Mathf.Abs(col.rigidbody.velocity.x) > desiredSpeed || Mathf.Abs(col.rigidbody.velocity.y) > desiredSpeed || Mathf.Abs(col.rigidbody.velocity.z) > desiredSpeed)
 			{
 				col.rigidbody.drag = brakesValue; // we slow it down
 			}
 			// Drag is restored only when all three components are below desiredSpeed; when neither
 			// check holds, drag is left as it is.
-			if (col.rigidbody.velocity.x < desiredSpeed) { if(col.rigidbody.velocity.y < desiredSpeed) { if(col.rigidbody.velocity.z < desiredSpeed) // once the ball is below the desired speed...
+			if (Mathf.Abs(col.rigidbody.velocity.x) < desiredSpeed) { if(Mathf.Abs(col.rigidbody.velocity.y) < desiredSpeed) { if(Mathf.Abs(col.rigidbody.velocity.z) < desiredSpeed) // once the ball is below the desired speed...
 			{
 				col.rigidbody.drag = savedDrag; // ...revert back to the original drag we saved earlier
 			}}}

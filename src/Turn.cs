@@ -60,8 +60,8 @@ public class Turn : MonoBehaviour {
 
 	void onButtonActivated(int id)
 	{
-		// Starts on any button ID; controlID is not compared here.
-		running = true;
+		if (controlID == id)
+			running = true;
     }
 	
 	void onRespawn(GameObject go)

@@ -72,8 +72,8 @@ public class ButtonTests : Kit
 
 	[Theory]
 	[InlineData(ControlSequence.Mode.Loop, "10 11 12 10 11 12 10")]
-	[InlineData(ControlSequence.Mode.PingPong, "10 11 12 13 12 11 10")]
-	[InlineData(ControlSequence.Mode.Clamp, "10 11 12 13")]
+	[InlineData(ControlSequence.Mode.PingPong, "10 11 12 12 11 10 10")]
+	[InlineData(ControlSequence.Mode.Clamp, "10 11 12")]
 	public void SequenceStepsByItsMode (ControlSequence.Mode mode, string sent)
 	{
 		Lv(() => Make<ControlSequence>("Seq", s => { s.mode = mode; s.startId = 10; s.endId = 12; s.stepTime = 0.1f; s.restartID = 1; }));
@@ -187,13 +187,16 @@ public class ButtonTests : Kit
 	{
 		Transform cog = null;
 		var gear = Lv(() => {
-			var t = Make<Gear>("Gear", u => { u.axis = Vector3.forward; u.speed = 2; u.running = false; u.rotor = Body("Rotor"); });
+			var t = Make<Gear>("Gear", u => { u.axis = Vector3.forward; u.speed = 2; u.running = false; u.controlID = 5; u.rotor = Body("Rotor"); });
 			var c = t.gameObject.AddComponent<ChangeTurn>();
 			c.controlId = 3; c.speed = 4; c.reverseOnChange = true;
 			(cog = Make<SlaveTurn>("Cog", s => s.master = t.gameObject).transform).parent = t.transform;
 			return t;
 		});
 		var rotor = gear.rotor;
+		Press(4);
+		Wait(5);
+		Assert.True(rotor.angularVelocity == Vector3.zero); // another pad leaves it stopped
 		Press(5);
 		Wait(100);
 		Assert.True(Near(rotor.angularVelocity.z, 2) && Near(rotor.rotation.eulerAngles.z, cog.eulerAngles.z));
@@ -211,7 +214,7 @@ public class ButtonTests : Kit
 	public void TurntableCarriesTheBall ()
 	{
 		TurntableTop top = null;
-		var table = Lv(() => Make<Turntable>("Table", t => { t.running = false; t.rotor = Body("Rotor"); top = Make<TurntableTop>("Top", p => p.turnTable = t); }));
+		var table = Lv(() => Make<Turntable>("Table", t => { t.running = false; t.controlID = 1; t.rotor = Body("Rotor"); top = Make<TurntableTop>("Top", p => p.turnTable = t); }));
 		Assert.True(!Clicks(table, 10) && Clicks(table, 37.99f) && Snd("Turntable").pitch == 0);
 		Press(1);
 		ball.transform.position = new Vector3(1, 0.45f, 0);

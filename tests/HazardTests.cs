@@ -60,10 +60,10 @@ public class HazardTests : Kit
 		var (ball, zone) = Load(() => (Ball(), Make<SlowBall>("Slow", s => { s.brakesValue = 3; s.desiredSpeed = 2; })));
 		ball.drag = 0.5f;
 		Touch(zone, ball);
-		foreach (float speed in new[] { 5, 1, 5 }) {
+		foreach (float speed in new[] { 5, 1, -5 }) {
 			ball.velocity = V(0, 0, speed);
 			Touch(zone, ball, ContactPhase.Stay);
-			Assert.Equal(speed > 2 ? 3 : 0.5f, ball.drag);
+			Assert.Equal(Mathf.Abs(speed) > 2 ? 3 : 0.5f, ball.drag);
 		}
 		Touch(zone, ball, ContactPhase.Exit);
 		Assert.Equal(0.5f, ball.drag);
