@@ -96,6 +96,8 @@ public class Block : MonoBehaviour {
 	//Fires every time the user hits the refresh button, generates the meshes for the tile and assigns its materials
 	[ContextMenu("Update Mesh")]
 	public void refreshMesh() {
+		// A lid has no lower band, whatever bottom says.
+		bool bottom = this.bottom && !lidOnly;
 		//Generates both mesh's
 		createMesh();
 		// Builds the collider from its own flags, so the collision shape can differ from the
@@ -117,6 +119,7 @@ public class Block : MonoBehaviour {
 
 	//Creates a mesh for the mesh filter (for rendering only)
 	void createMesh() {
+		bool bottom = this.bottom && !lidOnly;
 		// Removes the previous generated mesh before replacing it, so repeated refreshes in the
 		// editor don't pile up orphaned meshes.
 		DestroyImmediate(filter.sharedMesh); //Deletes the mesh that's already in there

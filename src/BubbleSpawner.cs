@@ -69,8 +69,10 @@ public class BubbleSpawner : MonoBehaviour {
 	void onRespawn (GameObject go) {
 		//set to false so see if the system has to play again
 		if (Player.gameObject == go){
-			// Stops the follow loop so the trigger can fire again after the respawn.
+			// Stops the follow loop so the trigger can fire again after the respawn, and removes
+			// the bubbles that the loop would have destroyed.
 			StopAllCoroutines();
+			if (partT != null) Destroy(partT.gameObject);
 			
 			played = false;
 		}

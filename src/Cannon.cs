@@ -72,7 +72,7 @@ public class Cannon : MonoBehaviour {
 				fade = true;
 			}
 			// Mathf.Lerp clamps factor to 1, so once moveTime has passed, ang stops at angle.
-			if (ang == angle) {
+			if (factor >= 1) {
 				break;
 			}
 			yield return null;
@@ -95,7 +95,7 @@ public class Cannon : MonoBehaviour {
 				MasterAudio.FadeOutSoundGroupOfTransform(transform, "Cannon Move", moveTime * 0.1f);
 				fade = true;
 			}
-			if (ang == startAngle) {
+			if (factor >= 1) {
 				break;
 			}
 			yield return null;

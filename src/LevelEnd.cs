@@ -42,6 +42,7 @@ public class LevelEnd : MonoBehaviour {
 		if(Player.gameObject == go)
 		{
 			completed = false;
+			StopAllCoroutines();
 			MasterAudio.SetBusVolumeByName("Game FX", 1);
 			MasterAudio.SetBusVolumeByName("Environment", 1);
 			Messenger<GameObject, bool>.Broadcast("PauseBall", Player.gameObject, false);

@@ -211,7 +211,8 @@ public class MenuCameraAnimator : MonoBehaviour
 
 	void onPlay ()
 	{
-		int levelNumber = persistantDataManager.gameData.levels.Where (l => l.status == levelStatus.uncompleted).First ().levelNumber;
+		// With every open level completed, Play goes to the highest one.
+		int levelNumber = persistantDataManager.gameData.levels.Where (l => l.status == levelStatus.uncompleted).Select (l => l.levelNumber).DefaultIfEmpty (persistantDataManager.gameData.levels.Max (l => l.levelNumber)).First ();
 		onLoadLevel (levelNumber);
 	}
 

@@ -71,9 +71,9 @@ public class MusicManager : Singleton<MusicManager>
 			Instance.sources.cue.Pause();
 		} else {
 			a.Play();
-			// On resume the cue restarts only if the song is already inside its last crossfadeTime
-			// seconds.
-			if (a.clip.length - a.time < Instance.crossfadeTime) {
+			// On resume the cue restarts if it was paused mid-fade (a stopped cue is at 0 s) or the
+			// song is already inside its last crossfadeTime seconds.
+			if (a.clip.length - a.time < Instance.crossfadeTime || Instance.sources.cue.time > 0) {
 				Instance.sources.cue.Play ();
 			}
 		}

@@ -130,6 +130,6 @@ public class RigidbodySound : MonoBehaviour {
 	
 	void OnCollisionExit(Collision col)
 	{
-		onGround = (col.gameObject.CompareTag("Ground")) ? false : true;
+		onGround = (col.gameObject.CompareTag("Ground")) ? false : onGround;
 	}
 }

@@ -39,6 +39,8 @@ public class RunMineCart : MonoBehaviour {
 			anim.Play();
 
 			running = false;
+			StopCoroutine("StartMinecart");
+			MasterAudio.StopAllOfSound("Minecart");
 		}
 	}
 	

@@ -12,10 +12,6 @@ public class TurntableTop : MonoBehaviour
 		{
 			turnTable.ballRB = col.rigidbody;
 		}
-		else
-		{
-			turnTable.ballRB = null;
-		}
 		
 	}	
 	void OnCollisionExit(Collision col)
@@ -23,10 +19,6 @@ public class TurntableTop : MonoBehaviour
 		if (col.gameObject.CompareTag ("Ball"))
 		{
 			turnTable.ballRB = null;
-		}
-		else
-		{
-			turnTable.ballRB = col.rigidbody;
 		}
 	}
 }

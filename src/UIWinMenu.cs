@@ -119,7 +119,7 @@ public class UIWinMenu : MonoBehaviour
 			labelInstance.transform.parent = levelComplete;
 			labelInstance.transform.localPosition = Vector3.zero;
 			labelInstance.transform.localScale = labelScale;
-			labelInstance.transform.rotation = levelComplete.rotation * goldLabelPrefab.transform.rotation;
+			labelInstance.transform.rotation = levelComplete.rotation * silverLabelPrefab.transform.rotation;
 
 			Banners.ForEach (b => b.sharedMaterial = silverMaterial);
 		} else {
@@ -130,7 +130,7 @@ public class UIWinMenu : MonoBehaviour
 			labelInstance.transform.parent = levelComplete;
 			labelInstance.transform.localPosition = Vector3.zero;
 			labelInstance.transform.localScale = labelScale;
-			labelInstance.transform.rotation = levelComplete.rotation * goldLabelPrefab.transform.rotation;
+			labelInstance.transform.rotation = levelComplete.rotation * bronzeLabelPrefab.transform.rotation;
 
 			Banners.ForEach (b => b.sharedMaterial = bronzeMaterial);
 		}

@@ -51,14 +51,15 @@ public class WaterFloat : MonoBehaviour
 	{
 		Vector3 buoyancyPos = rb.transform.position + rb.transform.TransformDirection (buoyancyCentreOffset);
 		// 1 at the water line, 0 at floatHeight above it; with floatHeight 2, a point 1 below the
-		// water gives 1.5.
-		float forceFactor = 1 - ((buoyancyPos.y - waterLevel) / floatHeight); // percentage of the object's volume that is submerged
+		// water gives 1.5. A floatHeight left at 0 counts as 1.
+		float forceFactor = 1 - ((buoyancyPos.y - waterLevel) / (floatHeight != 0 ? floatHeight : 1)); // percentage of the object's volume that is submerged
 		if (forceFactor > 0) {
 			// Counters gravity in proportion to forceFactor, reduced by rising speed times
 			// bounceDamp to damp the bobbing.
 			Vector3 uplift = -Physics.gravity * (forceFactor - rb.velocity.y * bounceDamp);
-			// Divided by horizontal speed, so the river push grows as the ball slows.
-			Vector3 river = riverForce / Mathf.Abs(Extensions.xz(rb.velocity).magnitude);
+			// Divided by horizontal speed, so the river push grows as the ball slows, up to riverForce
+			// itself below 1 m/s.
+			Vector3 river = riverForce / Mathf.Max(1, Mathf.Abs(Extensions.xz(rb.velocity).magnitude));
 			rb.AddForce(uplift + river, ForceMode.Force);
 		}
 	}

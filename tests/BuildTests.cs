@@ -39,7 +39,7 @@ public class BuildTests : Kit
 	[Fact]
 	public void ALidALowBlockAndATopBandTakeTheirShapes ()
 	{
-		Block b = Build(k => { k.lidOnly = true; k.bottom = false; k.SWTransition = true; });
+		Block b = Build(k => { k.lidOnly = true; k.SWTransition = true; });
 		Mesh m = b.filter.sharedMesh;
 		Assert.Equal(4, m.vertexCount);
 		Assert.Equal(2f, m.bounds.min.y);

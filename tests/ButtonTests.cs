@@ -221,6 +221,9 @@ public class ButtonTests : Kit
 		Wait(50);
 		Assert.True(Near(Snd("Turntable").pitch, 1));
 		Hit(top);
+		var box = Body("Box").gameObject;
+		Host.Collide(top.gameObject, box, ContactPhase.Enter);
+		Host.Collide(top.gameObject, box, ContactPhase.Exit);
 		Wait(10);
 		var v = ball.rigidbody.velocity;
 		Assert.True(v.z < -0.15f);

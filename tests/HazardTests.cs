@@ -86,6 +86,11 @@ public class HazardTests : Kit
 		Near(V(2.01, 1.2943, 0) * 0.98f, ball.velocity);
 		Touch(water, ball, ContactPhase.Exit);
 		Assert.Equal(0.05f, ball.drag);
+		// Float height and river left at 0, the ball at rest at 0, 2 below the water top.
+		water.floatHeight = 0; water.riverForce = ball.position = ball.velocity = Vector3.zero;
+		Touch(water, ball);
+		Host.Frame();
+		Near(V(0, 9.81 * 3 * 0.02, 0) * 0.98f, ball.velocity);
 	}
 
 	static Cannon MakeCannon ()
@@ -126,6 +131,14 @@ public class HazardTests : Kit
 		Assert.True(Aimed(cannon, -22.5f));
 		Host.Frames(105);
 		Assert.True(Aimed(cannon, 0));
+		// From a start angle that is not whole, the swing back ends too, and the next ball fires it.
+		cannon = Load(() => { var c = MakeCannon(); c.barrel.transform.rotation = Quaternion.Euler(10.1f, 0, 0); return c; });
+		ball = Spawned();
+		Touch(cannon, ball);
+		Host.Frames(130);
+		Touch(cannon, ball);
+		Host.Frames(25);
+		Assert.True(Aimed(cannon, -17.45f));
 	}
 
 	static EvilCube Cube (EvilCube.PathType path, params Vector3[] points) => Make<EvilCube>("Cube", c => {
@@ -197,6 +210,9 @@ public class HazardTests : Kit
 		Respawn(ball);
 		Touch(spawner, ball);
 		Assert.NotNull(Bubbles());
+		Respawn(ball);
+		Host.Frame();
+		Assert.Null(Bubbles());
 	}
 
 	static Collectable Gem ()

@@ -143,7 +143,11 @@ public class MenuTests : Kit
 		Assert.True(Host.RunUntil(() => Application.loadedLevel == 2));
 		Messenger.RemoveListener("FadeIn", heard);
 		Assert.True(fade.alpha == 1 && fadeIn == 1); // loaded after the fade
-		// Play: the first level not completed; credits: by name.
+		// Play: the first level not completed, or the highest once all are; credits: by name.
+		Menu();
+		Press("TriggerPlay");
+		Assert.True(Host.RunUntil(() => Application.loadedLevel == 3));
+		Data.levels.ForEach(l => l.status = levelStatus.gold);
 		Menu();
 		Press("TriggerPlay");
 		Assert.True(Host.RunUntil(() => Application.loadedLevel == 3));

@@ -69,7 +69,10 @@ public class SoundTests : Kit
 		AudioSource[] s = Music(false, a, b, Clip());
 		MusicManager.nextSong();
 		Assert.True(s[1].isPlaying && s[1].clip == b);
-		Assert.True(R(() => !s[0].isPlaying, 52) && R(() => s[0].isPlaying, 110));
+		F(10);
+		MusicManager.togglePause();
+		MusicManager.togglePause();
+		Assert.True(R(() => !s[0].isPlaying, 42) && R(() => s[0].isPlaying, 110));
 		F(25);
 		float v = s[0].volume;
 		MusicManager.nextSong();
