@@ -63,10 +63,10 @@ public class Collectable : MonoBehaviour {
 		Vector3 pos = m_trans.position;
 		MasterAudio.PlaySound("Collect");
 		while (true) {
-			float elapsedTime = endTime - Time.time;
-			// Example: with collectionTime 1 and 0.25 s elapsed, elapsedTime is 0.75 and factor is
+			float remainingTime = endTime - Time.time;
+			// Example: with collectionTime 1 and 0.25 s elapsed, remainingTime is 0.75 and factor is
 			// 0.25.
-			float factor = Mathf.Clamp01(1f - elapsedTime / collectionTime);
+			float factor = Mathf.Clamp01(1f - remainingTime / collectionTime);
 			float easeFactor = ease(0f, 1f, factor, 1f);
 			m_trans.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, easeFactor);
 			// The target is read each frame, so the item homes onto a moving ball.

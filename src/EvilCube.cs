@@ -114,8 +114,8 @@ public class EvilCube : MonoBehaviour {
 		Vector3 cross = Vector3.Cross(Vector3.up, direction);
 		Quaternion initialRot = transform.rotation;
         while (true) {
-            float elapsedTime = endTime - Time.time;
-			float factor = Mathf.Clamp01(1f - elapsedTime / moveTime);
+            float remainingTime = endTime - Time.time;
+			float factor = Mathf.Clamp01(1f - remainingTime / moveTime);
 			float easeFactor = ease(0f, 1f, factor, 1f);
             float angle = Mathf.Lerp(0f, 90f, easeFactor);
             // Each step rotates the start point, so errors do not build up. At 90 degrees, centre

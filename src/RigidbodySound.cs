@@ -96,9 +96,9 @@ public class RigidbodySound : MonoBehaviour {
 		
 		for(;;)
 		{
-			float elapsedTime = endTime - Time.time;
+			float remainingTime = endTime - Time.time;
 			// Linear 1 to 0, e.g. fadeTime 1 with 0.25 s left gives 0.25.
-			float factor = Mathf.Clamp01(elapsedTime/fadeTime);
+			float factor = Mathf.Clamp01(remainingTime/fadeTime);
 			
 			moveSoundResult.ActingVariation.AdjustVolume(factor);
 			

@@ -217,8 +217,8 @@ public class UIWinMenu : MonoBehaviour
 		float startTime = Time.time;
 		float endTime = startTime + countTime;
 		while (true) {
-			float elapsedTime = endTime - Time.time;
-			float factor = Mathf.Clamp01 (1f - elapsedTime / countTime);
+			float remainingTime = endTime - Time.time;
+			float factor = Mathf.Clamp01 (1f - remainingTime / countTime);
 			float easeFactor = ease (0f, 1f, factor, 1f);
 			float display = Mathf.Lerp (0f, finishedTime, easeFactor);
 
