@@ -11,7 +11,7 @@ public class MarbleInfo : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		Transform transform = GetComponentInChildren<Spin> ().transform;
+		Transform spinTransform = GetComponentInChildren<Spin> ().transform;
 		Level level = persistantDataManager.findLevel (levelUnlock);
 		if (level.status <= unlockStatus || !locked) {
 			locked = false;
@@ -20,7 +20,7 @@ public class MarbleInfo : MonoBehaviour
 
 		GameObject marblePrefab = (GameObject)Instantiate (prefab);
 		Transform marbleTransform = marblePrefab.transform;
-		marbleTransform.parent = transform;
+		marbleTransform.parent = spinTransform;
 		marbleTransform.localScale = prefab.transform.localScale; 
 		marbleTransform.rotation = prefab.transform.rotation;
 		marbleTransform.localPosition = Vector3.zero;

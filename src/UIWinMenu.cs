@@ -60,15 +60,15 @@ public class UIWinMenu : MonoBehaviour
 		background.ResetToBeginning ();
 		background.PlayForward ();
 
-		Transform transform = collectableTable.transform;
+		Transform tableTransform = collectableTable.transform;
 
 		for (int i = 0; i < Player.collectables; i++) {
 			GameObject icon = (GameObject)Instantiate (collectableIconPrefab);
 			Transform iconTransform = icon.transform;
 
 			Vector3 localScale = iconTransform.localScale;
-			iconTransform.rotation = transform.rotation;
-			iconTransform.parent = transform;
+			iconTransform.rotation = tableTransform.rotation;
+			iconTransform.parent = tableTransform;
 			iconTransform.localScale = localScale;
 			iconTransform.localPosition = Vector3.zero;
 
@@ -81,8 +81,8 @@ public class UIWinMenu : MonoBehaviour
 			Transform iconTransform = icon.transform;
 
 			Vector3 localScale = iconTransform.localScale;
-			iconTransform.rotation = transform.rotation;
-			iconTransform.parent = transform;
+			iconTransform.rotation = tableTransform.rotation;
+			iconTransform.parent = tableTransform;
 			iconTransform.localScale = localScale;
 			iconTransform.localPosition = Vector3.zero;
 
