@@ -375,7 +375,7 @@ public class Block : MonoBehaviour {
 		// fullHeight drops the base to world y 0. With no lower band, the collider starts at the
 		// top band (height-0.5). Otherwise it starts at local 0.
 		float yOffsetLow = 0.0f;
-		float yofsetHih = 0.0f;
+		float yOffsetHigh = 0.0f;
 		if (fullHeight)
 			yOffsetLow = -transform.position.y;
 		else if (!bottom)
@@ -383,17 +383,17 @@ public class Block : MonoBehaviour {
 		// Without the top band, the collision top is 0.5 lower, matching ring 2 of the render
 		// mesh.
 		if (!top)
-			yofsetHih = -0.5f;
+			yOffsetHigh = -0.5f;
 
 		Vector3 SW1 = new Vector3(-length*0.5f, yOffsetLow, width*0.5f);
 		Vector3 SE1 = new Vector3(length*0.5f, yOffsetLow, width*0.5f);
 		Vector3 NE1 = new Vector3(length*0.5f, yOffsetLow, -width*0.5f);
 		Vector3 NW1 = new Vector3(-length*0.5f, yOffsetLow, -width*0.5f);
 
-		Vector3 SW2 = new Vector3(-length*0.5f, height+yofsetHih+NWCorner, width*0.5f);
-		Vector3 SE2 = new Vector3(length*0.5f, height+yofsetHih+NECorner, width*0.5f);
-		Vector3 NE2 = new Vector3(length*0.5f, height+yofsetHih+SECorner, -width*0.5f);
-		Vector3 NW2 = new Vector3(-length*0.5f, height+yofsetHih+SWCorner, -width*0.5f);
+		Vector3 SW2 = new Vector3(-length*0.5f, height+yOffsetHigh+NWCorner, width*0.5f);
+		Vector3 SE2 = new Vector3(length*0.5f, height+yOffsetHigh+NECorner, width*0.5f);
+		Vector3 NE2 = new Vector3(length*0.5f, height+yOffsetHigh+SECorner, -width*0.5f);
+		Vector3 NW2 = new Vector3(-length*0.5f, height+yOffsetHigh+SWCorner, -width*0.5f);
 		
 		//Computes which vertices are in which collider
 		List<Vector3> verticesWorking = new List<Vector3>();

@@ -75,11 +75,11 @@ public class ControlSequence : MonoBehaviour {
 	private int pingpong () {
 		id++;
 		id %= steps * 2;
-		int tempInt = id / steps;
-		bool tempBool = tempInt % 2 == 0;
-		int tempInt2 = id % steps;
+		int half = id / steps;
+		bool forward = half % 2 == 0;
+		int offset = id % steps;
 		// Example: id 8 with steps 6 is on an odd half, so this returns 6 - 1 - 2 = 3.
-		return tempBool ? tempInt2 : steps - 1 - tempInt2;
+		return forward ? offset : steps - 1 - offset;
 	}
 	
 	private int clamp () {

@@ -36,10 +36,10 @@ public class TiltBridge : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		float _angAVel = rb.angularVelocity.magnitude;
+		float angularSpeed = rb.angularVelocity.magnitude;
 		// Volume follows angular speed: 0.2 rad/s gives 0.6, and about 0.33 rad/s or more is full
 		// volume.
-		MasterAudio.SetGroupVolume ("Seesaw", Mathf.Clamp01 (_angAVel * 3f));
+		MasterAudio.SetGroupVolume ("Seesaw", Mathf.Clamp01 (angularSpeed * 3f));
 		// A tilted bridge left asleep would stay tilted, so it is woken to swing back.
 		if (Mathf.Abs (joint.angle) > 0.1f && rb.IsSleeping ()) {
 			rb.WakeUp();

@@ -52,9 +52,9 @@ public class Turn : MonoBehaviour {
 			// about other axes still adds to the magnitude.
 			float w = rotor.angularVelocity.magnitude * (Vector3.Dot (rotor.angularVelocity.normalized, localAxis) > 0 ? 1 : -1);
 
-			float torqueWalue = pid.Update(reverse ? -speed : speed, w, Time.fixedDeltaTime);
+			float torqueValue = pid.Update(reverse ? -speed : speed, w, Time.fixedDeltaTime);
 			// The local axis is applied as relative torque, as an impulse every physics step.
-			rotor.AddRelativeTorque(axis * torqueWalue, ForceMode.Impulse);
+			rotor.AddRelativeTorque(axis * torqueValue, ForceMode.Impulse);
 		}
 	}
 

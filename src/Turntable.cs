@@ -14,10 +14,10 @@ public class Turntable : Turn
 		// Needed so the axis and start values are recorded.
 		base.Start ();
 
-		PlaySoundResult _turnSoundResult = MasterAudio.PlaySound3DAtTransform ("Turntable", this.transform);
+		PlaySoundResult turnSoundResult = MasterAudio.PlaySound3DAtTransform ("Turntable", this.transform);
 		
-		if(_turnSoundResult != null) {
-			this.turnSound = _turnSoundResult.ActingVariation.audio;
+		if(turnSoundResult != null) {
+			this.turnSound = turnSoundResult.ActingVariation.audio;
 		}
 	}
 
