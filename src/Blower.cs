@@ -79,6 +79,6 @@ public class Blower : MonoBehaviour {
 	void OnTriggerStay (Collider col) {
 		//apply the force on the object that has entered the trigger
 		if(col.CompareTag("Ball"))
-			col.rigidbody.AddForce(m_trans.rotation * ((axis * force)) * Time.deltaTime);
+			col.rigidbody.AddForce(m_trans.rotation * (axis * force) * Time.deltaTime);
 	}
 }

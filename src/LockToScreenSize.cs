@@ -7,7 +7,7 @@ public class LockToScreenSize : MonoBehaviour
 	void Start ()
 	{
 		winBox = gameObject.GetComponent<UIWidget> ();
-		float scrRatio = (float)Screen.width / (float)Screen.height;
+		float scrRatio = (float)Screen.width / Screen.height;
 		winBox.width = (int)(winBox.height * scrRatio);
 	}
 

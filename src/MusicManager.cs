@@ -43,7 +43,7 @@ public class MusicManager : Singleton<MusicManager>
 		sources.addSource (newAudioSource (0));
 		
 		// Starts on the first clip in songs.
-		song = (IEnumerator) songs.GetEnumerator();
+		song = songs.GetEnumerator();
 		song.MoveNext();
 		
 		sources.playing.clip = (AudioClip)song.Current;
